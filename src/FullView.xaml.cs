@@ -1,15 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
-using HuaYin.Common.Json;
-using System.Windows.Resources;
 using System.IO;
 using System.Windows.Controls.Primitives;
 

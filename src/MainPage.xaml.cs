@@ -17,7 +17,6 @@ using Newtonsoft.Json.Linq;
 using System.Device.Location;
 using Newtonsoft.Json;
 
-using System.Windows.Resources;
 using System.Windows.Threading;
 
 using Microsoft.Xna.Framework.Media;
