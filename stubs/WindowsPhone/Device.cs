@@ -153,7 +153,7 @@ namespace PhoneStandIn
             var task = openChooser;
             openChooser = null;
             var photo = new MemoryStream(File.ReadAllBytes(file));
-            ((ChooserBase<PhotoResult>)task).RaiseCompleted(new PhotoResult { ChosenPhoto = photo, TaskResult = TaskResult.OK });
+            ((ChooserBase<PhotoResult>)task).RaiseCompleted(new PhotoResult { ChosenPhoto = photo });
         }
 
         static void Cancel()
@@ -162,7 +162,7 @@ namespace PhoneStandIn
             if (openChooser == null) { Print("nothing to cancel"); return; }
             var task = openChooser;
             openChooser = null;
-            ((ChooserBase<PhotoResult>)task).RaiseCompleted(new PhotoResult { TaskResult = TaskResult.Cancel });
+            ((ChooserBase<PhotoResult>)task).RaiseCompleted(new PhotoResult());
         }
 
         static object Find(string name)
@@ -198,12 +198,10 @@ namespace PhoneStandIn
             if (!(Find(name) is ToggleButton toggle)) return;
             if (Collapsed(toggle)) { Print(name + " is collapsed: it can't be tapped"); return; }
             if (on && toggle is RadioButton radio)
-                foreach (var other in Page.NameScopeValues().OfType<RadioButton>().Where(r => r != radio && r.GroupName == radio.GroupName))
+                foreach (var other in Page.NameScope.Values.OfType<RadioButton>().Where(r => r != radio && r.GroupName == radio.GroupName))
                     other.IsChecked = false;
             toggle.IsChecked = on;
         }
-
-        static System.Collections.Generic.IEnumerable<object> NameScopeValues(this FrameworkElement page) { return page.NameScope.Values; }
 
         static void Screen()
         {

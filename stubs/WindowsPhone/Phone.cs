@@ -16,16 +16,10 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
-        public object Content { get; }
-        public Uri Uri { get; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception ex) { Uri = uri; Exception = ex; }
-        public Uri Uri { get; }
-        public Exception Exception { get; }
         public bool Handled { get; set; }
     }
 
@@ -79,9 +73,9 @@ namespace Microsoft.Phone.Controls
                     page.NavigationService = new NavigationService(this);
                     page.NavigationContext = new NavigationContext(query);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var args = new NavigationFailedEventArgs(source, ex);
+                    var args = new NavigationFailedEventArgs();
                     NavigationFailed?.Invoke(this, args);
                     if (!args.Handled) throw;
                     return;
@@ -106,7 +100,7 @@ namespace Microsoft.Phone.Controls
         {
             Content = page;
             PhoneDevice.Print("page: " + page.GetType().Name + (source != null && source.OriginalString.Contains("?") ? " " + source.OriginalString.Substring(source.OriginalString.IndexOf('?')) : ""));
-            var e = new NavigationEventArgs(page, source);
+            var e = new NavigationEventArgs();
             page.RaiseNavigatedTo(e);
             Navigated?.Invoke(this, e);
             page.RaiseLoaded();
@@ -161,20 +155,13 @@ namespace Microsoft.Phone.Shell
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum TaskResult { OK, Cancel }
-
-    public class TaskEventArgs : EventArgs
-    {
-        public TaskResult TaskResult { get; internal set; }
-    }
-
-    public class PhotoResult : TaskEventArgs
+    public class PhotoResult : EventArgs
     {
         public Stream ChosenPhoto { get; internal set; }
     }
 
     /// <summary>The camera and the chooser open on Show(); the host answers them with a photo or a cancel.</summary>
-    public abstract class ChooserBase<T> where T : TaskEventArgs
+    public abstract class ChooserBase<T> where T : EventArgs
     {
         public event EventHandler<T> Completed;
         internal void RaiseCompleted(T result) { Completed?.Invoke(this, result); }

@@ -26,8 +26,7 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T location) { Timestamp = timestamp; Location = location; }
-        public DateTimeOffset Timestamp { get; }
+        public GeoPosition(DateTimeOffset timestamp, T location) { Location = location; }
         public T Location { get; }
     }
 
@@ -120,8 +119,7 @@ namespace Microsoft.Xna.Framework.Media
 {
     public sealed class Picture
     {
-        internal Picture(string path) { Name = Path.GetFileNameWithoutExtension(path); FilePath = path; }
-        public string Name { get; }
+        internal Picture(string path) { FilePath = path; }
         internal string FilePath { get; }
     }
 
@@ -153,12 +151,9 @@ namespace Microsoft.Xna.Framework.Media.PhoneExtensions
 
 namespace Coding4Fun.Toolkit.Controls
 {
-    public enum PopUpResult { Ok, Cancelled }
-
-    public class PopUpEventArgs<T, TPopUpResult> : EventArgs
+    public class PopUpEventArgs<T> : EventArgs
     {
         public T Result { get; internal set; }
-        public TPopUpResult PopUpResult { get; internal set; }
     }
 
     /// <summary>A text prompt; the host's "answer TEXT" completes it.</summary>
@@ -166,12 +161,12 @@ namespace Coding4Fun.Toolkit.Controls
     {
         public string Title { get; set; }
         public string Message { get; set; }
-        public event EventHandler<PopUpEventArgs<string, PopUpResult>> Completed;
+        public event EventHandler<PopUpEventArgs<string>> Completed;
         public void Show() { PhoneDevice.OpenPrompt(this, "prompt: " + Title + " / " + Message); }
 
         internal void Complete(string text)
         {
-            Completed?.Invoke(this, new PopUpEventArgs<string, PopUpResult> { Result = text, PopUpResult = PopUpResult.Ok });
+            Completed?.Invoke(this, new PopUpEventArgs<string> { Result = text });
         }
     }
 

@@ -24,8 +24,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled) { ExceptionObject = ex; Handled = handled; }
-        public Exception ExceptionObject { get; set; }
         public bool Handled { get; set; }
     }
 
@@ -108,7 +106,7 @@ namespace System.Windows
         /// <summary>Raises UnhandledException; true when a handler marked it handled.</summary>
         internal bool RaiseUnhandledException(Exception ex)
         {
-            var args = new ApplicationUnhandledExceptionEventArgs(ex, false);
+            var args = new ApplicationUnhandledExceptionEventArgs();
             UnhandledException?.Invoke(this, args);
             return args.Handled;
         }
