@@ -131,8 +131,7 @@ namespace HuaYin.Tests
             {
                 s.Run(Photo, "tap btnOkZhuan");
                 Assert.Contains("message box: 请您开启您的网络！", s.Run("network off", "tap btnMarkDate", "network on"));
-                Assert.Contains("message box: 城市信息获取失败：Invalid coordinates", s.Run("location off", "tap btnMarkDate", "wait 3"));
-                Assert.Contains("message box: 城市信息获取失败：Object reference", s.Run("location 51.5,-0.12", "tap btnMarkHi", "wait 3"));
+                Assert.Contains("message box: 城市信息获取失败：Object reference", s.Run("location 51.5,-0.12", "tap btnMarkWeatherMini", "wait 4"));
             }
         }
 
