@@ -180,10 +180,7 @@ namespace System.Windows.Media.Imaging
         // Draws an element into its box; wrap is the width that a TextBlock without Width wraps in.
         static void Draw(SKCanvas canvas, FrameworkElement element, SKRect box, float wrap)
         {
-            if (element.Opacity <= 0) return;
             int saved = canvas.Save();
-            if (element.Opacity < 1)
-                using (var fade = new SKPaint { Color = SKColors.White.WithAlpha((byte)Math.Round(255 * element.Opacity)) }) canvas.SaveLayer(fade);
             var fill = (element as Panel)?.Background ?? (element as Rectangle)?.Fill;
             if (fill != null)
                 using (var paint = new SKPaint { Color = ColorOf(fill) }) canvas.DrawRect(box, paint);
