@@ -3,6 +3,7 @@ using System.Device.Location;
 using System.Net;
 using System.IO;
 using System.Diagnostics;
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 using System.Windows;
 using Microsoft.Phone.Controls;
@@ -40,9 +41,10 @@ namespace HuaYin
         {
             switch (e.Status)
             {
-                // Reaching Ready is treated here as a failure: it is used to report that the
-                // service is disabled or unusable.
-                case GeoPositionStatus.Ready:
+                // Disabled or NoData: the service is off or has no fix; the watcher is stopped so
+                // that the next GetPosition starts it again.
+                case GeoPositionStatus.Disabled:
+                case GeoPositionStatus.NoData:
                     //如果无权限获得定位服务
                     if (myWatcher.Permission == GeoPositionPermission.Denied)
                     {
@@ -55,11 +57,12 @@ namespace HuaYin
                         App.ErrorMessage = String.Format("定位服务: 无");
                         message = "设备的定位服务无法正常使用";
                     }
+                    myWatcher.Stop();
                     break;
-                case GeoPositionStatus.Initializing:
-                    // The coordinates are taken when the status becomes Initializing, and the
-                    // watcher is stopped right after. Only this single reading is stored, so
-                    // GetCityName must run after it to use real coordinates.
+                case GeoPositionStatus.Ready:
+                    // The coordinates are taken once the watcher has a fix, and the watcher is
+                    // stopped right after. Only this single reading is stored, so GetCityName
+                    // must run after it to use real coordinates.
                     GeoPosition<GeoCoordinate> gp = myWatcher.Position;
                     locationInfo.longitude = gp.Location.Longitude;
                     locationInfo.latitude = gp.Location.Latitude;
@@ -75,9 +78,9 @@ namespace HuaYin
         {
             try
             {
-                // Latitude and longitude are formatted with the current culture, because
-                // String.Format is given no culture here.
-                string url = String.Format("http://loc.desktop.maps.svc.ovi.com/geocoder/rgc/1.0?lat={0}&long={1}&output=json", locationInfo.latitude, locationInfo.longitude);
+                // Latitude and longitude are formatted with the invariant culture, so the
+                // decimal separator is always a point.
+                string url = String.Format(CultureInfo.InvariantCulture, "http://loc.desktop.maps.svc.ovi.com/geocoder/rgc/1.0?lat={0}&long={1}&output=json", locationInfo.latitude, locationInfo.longitude);
                 Debug.WriteLine("URI is ready");
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
@@ -103,7 +106,7 @@ namespace HuaYin
         {
             try
             {
-                string url = String.Format("http://loc.desktop.maps.svc.ovi.com/geocoder/rgc/1.0?lat={0}&long={1}&output=json", locationInfo.latitude, locationInfo.longitude);
+                string url = String.Format(CultureInfo.InvariantCulture, "http://loc.desktop.maps.svc.ovi.com/geocoder/rgc/1.0?lat={0}&long={1}&output=json", locationInfo.latitude, locationInfo.longitude);
                 Debug.WriteLine("URI is ready(eng): " + url);
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
@@ -161,6 +164,7 @@ namespace HuaYin
                                     else
                                         locationInfo.district = null;
                                     Debug.WriteLine("city is " + locationInfo.cityName + ", district is " + locationInfo.district);
+                                    App.ErrorMessage = String.Format("获取城市信息已经完成");
                                 }
                                 else
                                 {
@@ -177,9 +181,6 @@ namespace HuaYin
                         }
                     }
                 }
-                // This line runs after both the success path and the empty-reply path, so it
-                // overwrites the "empty reply" error message set just above.
-                App.ErrorMessage = String.Format("获取城市信息已经完成");
                 Debug.WriteLine("Cityname down");
             }
             catch (Exception e)

@@ -132,6 +132,7 @@ namespace HuaYin.Tests
                 s.Run(Photo, "tap btnOkZhuan");
                 Assert.Contains("message box: 请您开启您的网络！", s.Run("network off", "tap btnMarkDate", "network on"));
                 Assert.Contains("message box: 城市信息获取失败：Object reference", s.Run("location 51.5,-0.12", "tap btnMarkWeatherMini", "wait 4"));
+                Assert.Contains("message box: 位置信息获取失败：您可能没有启动定位服务", s.Run("location off", "tap btnMarkWeatherMini", "wait 1"));
             }
         }
 

@@ -38,11 +38,12 @@ namespace System.Device.Location
 
     /// <summary>
     /// Start() raises Initializing, then, unless Stop() was called meanwhile, Ready (location on)
-    /// or Disabled with permission Denied (off). Position is the device's position from the host.
+    /// or Disabled with permission Denied (off). Position is the device's position from the host
+    /// once the watcher is Ready, GeoCoordinate.Unknown before that (as on the phone).
     /// </summary>
     public class GeoCoordinateWatcher
     {
-        bool started;
+        bool started, ready;
         public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy) { }
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
 
@@ -53,15 +54,17 @@ namespace System.Device.Location
 
         public GeoPosition<GeoCoordinate> Position
         {
-            get { return new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, PhoneDevice.Location ?? GeoCoordinate.Unknown); }
+            get { return new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, (ready ? PhoneDevice.Location : null) ?? GeoCoordinate.Unknown); }
         }
 
         public void Start()
         {
             started = true;
+            ready = false;
             StatusChanged?.Invoke(this, new GeoPositionStatusChangedEventArgs(GeoPositionStatus.Initializing));
-            if (started)
-                StatusChanged?.Invoke(this, new GeoPositionStatusChangedEventArgs(PhoneDevice.Location == null ? GeoPositionStatus.Disabled : GeoPositionStatus.Ready));
+            if (!started) return;
+            ready = PhoneDevice.Location != null;
+            StatusChanged?.Invoke(this, new GeoPositionStatusChangedEventArgs(ready ? GeoPositionStatus.Ready : GeoPositionStatus.Disabled));
         }
 
         public void Stop() { started = false; }
