@@ -56,15 +56,15 @@ namespace HuaYin
                     {
                         for (var i = 0; i < splitedString.Length; i++)
                         {
-                            // The first segment is skipped here, so only lines after the first are
-                            // held to the 10-character limit.
-                            if (i != 0 && splitedString[i].Length > 10)
+                            // A single segment wraps within the 40-character limit; once the text
+                            // has several lines, every one of them is held to 10 characters.
+                            if (splitedString.Length > 1 && splitedString[i].Length > 10)
                             {
                                 return 4;
                             }
                         }
                         // A string passes only if it is 40 characters or fewer, has at most 4
-                        // segments, and every segment after the first has at most 10 characters.
+                        // segments, and, when it has more than one, each has at most 10 characters.
                         return 1;
                     }                   
                 }
