@@ -196,9 +196,9 @@ namespace HuaYin
         {
             if (!string.IsNullOrEmpty(district))
             {
-                // 7 is the length of " County", so the cut assumes the name ends with it; "Wujiang
+                // 7 is the length of " County", so only a name that ends with it is cut; "Wujiang
                 // County" gives "Wujiang".
-                if (!(district.IndexOf("County") == -1))
+                if (district.EndsWith(" County"))
                 {
                     return district.Substring(0, district.Length - 7);
                 }

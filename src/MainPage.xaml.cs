@@ -149,8 +149,9 @@ namespace HuaYin
                     // after a successful write.
                     string tmp_filename = "tmp_SaveToCamRoll";
                     BitmapImage bi = new BitmapImage();
-                    // ChosenPhoto was already read by the first SetSource above, so this second
-                    // read depends on the stream position still allowing a full decode.
+                    // ChosenPhoto was already read by the first SetSource above, so it is
+                    // rewound before this second read.
+                    e.ChosenPhoto.Position = 0;
                     bi.SetSource(e.ChosenPhoto);
                     WriteableBitmap wb = new WriteableBitmap(bi);
 
@@ -388,13 +389,15 @@ namespace HuaYin
 
 
 
-            // When the isolated write succeeds but the library save returns false, no message is
-            // shown.
             if (IsolatedHelper.SavePhotoToIsolated(tempFileName, wb, 440, 440, 100))
             {
                 if (LibraryHelper.SavePhotoToLibrary(tempFileName, picName))
                 {
                     MessageBox.Show("保存成功！");
+                }
+                else
+                {
+                    MessageBox.Show("保存失败！");
                 }
 
             }
@@ -722,6 +725,9 @@ namespace HuaYin
 
             /////////////// 检查 城市信息 ///////////////////////
             System.Diagnostics.Debug.WriteLine("进入Switch To Location Mark，下一步 检查location info");
+            // Any old error message is cleared before the lookup starts, so that it does not end
+            // this new wait at once and a new failure is not wiped.
+            locationHelper.message = string.Empty;
             re = CheckLocationInfo();
 
 
@@ -729,9 +735,6 @@ namespace HuaYin
             {
                 Thread t = new Thread(() =>
                 {
-                    // Any old error message is cleared so that it does not end this new wait at
-                    // once.
-                    locationHelper.message = string.Empty;
                     for (int i = 0; i < 30; i++)
                     {
                         if (string.IsNullOrEmpty(locationInfo.cityName))
@@ -1056,8 +1059,8 @@ namespace HuaYin
                                 btnMark_Click(sender, e);
                                 break;
                             case 1:
-                                // The text is put into the query string without URL-encoding.
-                                this.NavigationService.Navigate(new Uri(String.Format("/HuaYin;component/OutsidePic.xaml?text={0}", input_e.Result.ToString()), UriKind.Relative));
+                                // The text is URL-encoded, so '&' or '#' in it stays part of the text.
+                                this.NavigationService.Navigate(new Uri(String.Format("/HuaYin;component/OutsidePic.xaml?text={0}", Uri.EscapeDataString(input_e.Result.ToString())), UriKind.Relative));
                                 break;
                             case 2:
                                 MessageBox.Show("您输入的内容超过了40个字！");

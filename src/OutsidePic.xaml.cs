@@ -38,6 +38,10 @@ namespace HuaYin
                 {
                     MessageBox.Show("保存成功！");
                 }
+                else
+                {
+                    MessageBox.Show("保存失败！");
+                }
             }
             else
             {

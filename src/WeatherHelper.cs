@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using System.Windows;
@@ -36,7 +37,7 @@ namespace HuaYin
             {
                 // lang=zh_cn asks for a Chinese description. GetWeatherInfoEng omits it, and both
                 // share Callback_GetWeather.
-                string url = String.Format("http://api.openweathermap.org/data/2.5/weather?lat={0}&lon={1}&cnt=1&lang=zh_cn&APPID=YOUR_OPENWEATHERMAP_APPID", locationInfo.latitude, locationInfo.longitude);
+                string url = String.Format(CultureInfo.InvariantCulture, "http://api.openweathermap.org/data/2.5/weather?lat={0}&lon={1}&cnt=1&lang=zh_cn&APPID=YOUR_OPENWEATHERMAP_APPID", locationInfo.latitude, locationInfo.longitude);
                 Debug.WriteLine("weather URI is ready");
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
@@ -56,7 +57,7 @@ namespace HuaYin
         {
             try
             {
-                string url = String.Format("http://api.openweathermap.org/data/2.5/weather?lat={0}&lon={1}&cnt=1&APPID=YOUR_OPENWEATHERMAP_APPID", locationInfo.latitude, locationInfo.longitude);
+                string url = String.Format(CultureInfo.InvariantCulture, "http://api.openweathermap.org/data/2.5/weather?lat={0}&lon={1}&cnt=1&APPID=YOUR_OPENWEATHERMAP_APPID", locationInfo.latitude, locationInfo.longitude);
                 Debug.WriteLine("weather URI is ready(eng)");
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
@@ -110,6 +111,7 @@ namespace HuaYin
                                 weatherInfo.weather = jToken["main"].ToString();
                                 Debug.WriteLine("=====weather=====\ntemp: {0}\nhumidity:{1}\npressure:{2}\nweather:{3}, weather id:{4}\nContent:{5}",
                                     weatherInfo.Temp, weatherInfo.humidity, weatherInfo.pressure, weatherInfo.weather, weatherInfo.weatherId, weatherInfo.weatherContent);
+                                App.ErrorMessage = String.Format("获取天气信息已经完成");
                             }
                             else //天气信息为空
                             {
@@ -120,9 +122,6 @@ namespace HuaYin
                         }
                     }
                 }
-                // This also runs after an empty reply, replacing the empty-reply error message set
-                // above.
-                App.ErrorMessage = String.Format("获取天气信息已经完成");
                 Debug.WriteLine("Weather down");
             }
             catch (Exception e) 
