@@ -54,7 +54,7 @@ namespace HuaYin
                     using (var stream = store.OpenFile(fileSourceName, FileMode.Open, FileAccess.Read))
                     {
                         MediaLibrary mediaLibrary = new MediaLibrary();
-                        Picture pic = mediaLibrary.SavePicture(fileName, stream);
+                        mediaLibrary.SavePicture(fileName, stream);
                         return true;
                         
                     }

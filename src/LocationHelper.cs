@@ -19,7 +19,6 @@ namespace HuaYin
     {
         private GeoCoordinateWatcher myWatcher;
         private LocationInfo locationInfo;
-        private string content;
         private string _message;
         public string message { get { return _message; } set { _message = value; } }
 
@@ -90,7 +89,7 @@ namespace HuaYin
                 Debug.WriteLine("request is ready");
                 // Returns at once; the response is handled by Callback_GetCityName on a background
                 // thread, so UI code must not be touched there directly.
-                IAsyncResult asyncResult = httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetCityName), httpWebRequest);
+                httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetCityName), httpWebRequest);
             }
             catch (Exception e)
             {
@@ -111,7 +110,7 @@ namespace HuaYin
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
                 Debug.WriteLine("request is ready(eng)");
-                IAsyncResult asyncResult = httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetCityName), httpWebRequest);
+                httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetCityName), httpWebRequest);
             }
             catch (Exception e)
             {
@@ -138,7 +137,7 @@ namespace HuaYin
                         Debug.WriteLine("stream is down");
                         using (StreamReader streamReader = new StreamReader(stream))
                         {
-                            content = streamReader.ReadToEnd();
+                            string content = streamReader.ReadToEnd();
                             Debug.WriteLine("content is down");
                             //如果返回的内容不为空
                             if (!string.IsNullOrEmpty(content))

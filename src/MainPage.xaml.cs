@@ -125,8 +125,6 @@ namespace HuaYin
 
             BitmapImage bitImg = new BitmapImage();
 
-            bool hasError = false;
-
             try
             {
 
@@ -177,9 +175,6 @@ namespace HuaYin
             }
             catch
             {
-                // hasError is set and the method returns right away, so the later check of
-                // hasError is always false when it is reached.
-                hasError = true;
                 ClearGrid();
                 ResetInterfaceToLodePage();
                 return;
@@ -198,7 +193,7 @@ namespace HuaYin
             // The file named "0" in isolated storage marks that the first-run tip has been shown;
             // deleting it shows the tip again. PhoneApplicationPage_Loaded deletes it once when
             // the First_v0900 marker is missing.
-            if (!IsolatedHelper.HaveFile("0") && !hasError)
+            if (!IsolatedHelper.HaveFile("0"))
             {
 
                 gridImgTech.Visibility = Visibility.Visible;
@@ -293,8 +288,8 @@ namespace HuaYin
                 {
                     slr = ((double)imgHeight) / 440;
                 }
-                imgMinWidth = ((double)imgWidth) / slr;
-                imgMinHeight = ((double)imgHeight) / slr;
+                imgMinWidth = imgWidth / slr;
+                imgMinHeight = imgHeight / slr;
 
                 // The handler is removed before it is added so that repeated calls, such as one
                 // per rotation, never attach it twice; removing a handler that is not attached
@@ -1060,7 +1055,7 @@ namespace HuaYin
                                 break;
                             case 1:
                                 // The text is URL-encoded, so '&' or '#' in it stays part of the text.
-                                this.NavigationService.Navigate(new Uri(String.Format("/HuaYin;component/OutsidePic.xaml?text={0}", Uri.EscapeDataString(input_e.Result.ToString())), UriKind.Relative));
+                                this.NavigationService.Navigate(new Uri(String.Format("/HuaYin;component/OutsidePic.xaml?text={0}", Uri.EscapeDataString(input_e.Result)), UriKind.Relative));
                                 break;
                             case 2:
                                 MessageBox.Show("您输入的内容超过了40个字！");
@@ -1346,7 +1341,7 @@ namespace HuaYin
                         // num is the line count that ConvertString reports. The backing rectangle
                         // gets 41 px per line, so 3 lines give 123 px for a 30 pt font.
                         int num = 0;
-                        txbNote.Text = Helper.ConvertString(input_e.Result.ToString(), out num);
+                        txbNote.Text = Helper.ConvertString(input_e.Result, out num);
                         int ht = 0;
                         for (int i = 0; i < num; i++)
                         {

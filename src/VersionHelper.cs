@@ -14,7 +14,7 @@ namespace HuaYin
         public static int GetSystemVersion()
         {
             // Only the major part is returned; for example, 7.10 gives 7.
-            return Convert.ToInt32(Environment.OSVersion.Version.Major);
+            return Environment.OSVersion.Version.Major;
         }
     }
 }

@@ -17,11 +17,10 @@ namespace HuaYin
         private string _message;
         public string message { get { return _message; } set { _message = value; } }
 
-        private LocationInfo locationInfo = new LocationInfo();
-        private WeatherInfo weatherInfo = new WeatherInfo();
+        private LocationInfo locationInfo;
+        private WeatherInfo weatherInfo;
         /// <summary>
-        /// The instances created by the field initializers are replaced here by the caller's
-        /// objects, so the caller observes the results.
+        /// Keeps the caller's objects, so the caller observes the results.
         /// </summary>
         public WeatherHelper(LocationInfo li, WeatherInfo wi)
         {
@@ -43,7 +42,7 @@ namespace HuaYin
                 httpWebRequest.Method = "GET";
                 Debug.WriteLine("weather request is ready");
                 // Returns immediately; the parsing happens in the callback on a background thread.
-                IAsyncResult asyncResult = httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetWeather), httpWebRequest);
+                httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetWeather), httpWebRequest);
             }
             catch (Exception e)
             {
@@ -62,7 +61,7 @@ namespace HuaYin
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.Method = "GET";
                 Debug.WriteLine("weather request is ready(eng)");
-                IAsyncResult asyncResult = httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetWeather), httpWebRequest);
+                httpWebRequest.BeginGetResponse(new AsyncCallback(Callback_GetWeather), httpWebRequest);
             }
             catch (Exception e)
             {
