@@ -46,8 +46,8 @@ namespace HuaYin
                     // Because the string is verbatim, this splits on a literal backslash followed
                     // by 'n', not on a real newline. Empty pieces between adjacent markers are
                     // dropped, so they do not count as lines.
-                    string [] tempStr = new string[] {@"\n"};
-                    string[] splitedString = str.Split(tempStr, StringSplitOptions.RemoveEmptyEntries);
+                    string [] separators = new string[] {@"\n"};
+                    string[] splitedString = str.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                     if (splitedString.Length > 4)
                     {
                         return 3;
@@ -87,10 +87,10 @@ namespace HuaYin
             if (!string.IsNullOrWhiteSpace(str))
             {
                 // str中存在'\\n'转义字符，将每一行强制换行
-                string[] tempStr = new string[] {@"\n"};
+                string[] separators = new string[] {@"\n"};
                 // Splits on the same literal "\n" marker as CheckConvertString and drops empty
                 // pieces, so both methods agree on the line count.
-                string[] splitedString = str.Split(tempStr, StringSplitOptions.RemoveEmptyEntries);
+                string[] splitedString = str.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 var sb = new StringBuilder();
                 for (var i = 0; i < splitedString.Length; i++)
                 {

@@ -1338,12 +1338,12 @@ namespace HuaYin
                         txbNote = new TextBlock();
                         txbNote.TextWrapping = TextWrapping.Wrap;
 
-                        // num is the line count that ConvertString reports. The backing rectangle
+                        // lineCount is what ConvertString reports. The backing rectangle
                         // gets 41 px per line, so 3 lines give 123 px for a 30 pt font.
-                        int num = 0;
-                        txbNote.Text = Helper.ConvertString(input_e.Result, out num);
+                        int lineCount = 0;
+                        txbNote.Text = Helper.ConvertString(input_e.Result, out lineCount);
                         int ht = 0;
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < lineCount; i++)
                         {
                             ht += 41;
                         }

@@ -74,8 +74,8 @@ namespace HuaYin
             {
                 // Integer division groups ids by hundreds, e.g. 501 gives 5. Groups 3 and 5 both
                 // map to "Rain"; groups 0, 1, 4 and 9 and above give "Other".
-                int temp = (int)(weatherId / 100);
-                switch (temp)
+                int idGroup = (int)(weatherId / 100);
+                switch (idGroup)
                 {
                     case 2:
                         s = "Thunderstorm";
