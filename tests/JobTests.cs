@@ -19,7 +19,7 @@ namespace HuaYin.Tests
         static readonly string Photo = "photo " + Session.Photo(800, 600);
 
         [Fact]
-        public void J01_Launch_opens_the_camera_or_with_it_off_the_load_page()
+        public void Launch_opens_the_camera_or_with_it_off_the_load_page()
         {
             using (var s = new Session())
             {
@@ -36,7 +36,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J02_Get_a_photo_from_camera_or_chooser_with_the_tip_once()
+        public void Get_a_photo_from_camera_or_chooser_with_the_tip_once()
         {
             using (var s = new Session())
             {
@@ -51,7 +51,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J03_Preview_zooms_and_turns()
+        public void Preview_zooms_and_turns()
         {
             using (var s = new Session())
             {
@@ -68,7 +68,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J04_Ok_fixes_the_square_picture_and_shows_the_second_tip_once()
+        public void Ok_fixes_the_square_picture_and_shows_the_second_tip_once()
         {
             using (var s = new Session())
             {
@@ -82,7 +82,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J05_Date_and_text_marks_with_the_text_checks()
+        public void Date_and_text_marks_with_the_text_checks()
         {
             using (var s = new Session())
             {
@@ -100,7 +100,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J05_Place_and_weather_marks()
+        public void Place_and_weather_marks()
         {
             Session.StartServices();
             using (var s = new Session())
@@ -124,7 +124,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J05_Place_marks_report_no_network_and_service_failures()
+        public void Place_marks_report_no_network_and_service_failures()
         {
             Session.StartServices();
             using (var s = new Session())
@@ -137,7 +137,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J05_Outside_text_opens_the_framed_picture_and_saves_it()
+        public void Outside_text_opens_the_framed_picture_and_saves_it()
         {
             using (var s = new Session())
             {
@@ -155,7 +155,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J06_Save_puts_the_marked_square_picture_into_the_library()
+        public void Save_puts_the_marked_square_picture_into_the_library()
         {
             using (var s = new Session())
             {
@@ -173,7 +173,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J07_Share_shows_the_picture_and_opens_the_share_sheet()
+        public void Share_shows_the_picture_and_opens_the_share_sheet()
         {
             using (var s = new Session())
             {
@@ -185,7 +185,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J08_Full_view_opens_with_place_and_weather_or_goes_back_without_them()
+        public void Full_view_opens_with_place_and_weather_or_goes_back_without_them()
         {
             Session.StartServices();
             using (var s = new Session())
@@ -201,7 +201,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J09_Full_view_stamps_turns_restores_zooms_saves_and_shares()
+        public void Full_view_stamps_turns_restores_zooms_saves_and_shares()
         {
             Session.StartServices();
             using (var s = new Session())
@@ -231,7 +231,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J10_English_weather_mark_setting()
+        public void English_weather_mark_setting()
         {
             Session.StartServices();
             using (var s = new Session())
@@ -243,7 +243,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J11_About_page()
+        public void About_page()
         {
             using (var s = new Session())
             {
@@ -257,7 +257,7 @@ namespace HuaYin.Tests
         }
 
         [Fact]
-        public void J12_A_crash_stores_the_records_that_the_next_launch_shows()
+        public void A_crash_stores_the_records_that_the_next_launch_shows()
         {
             Session.StartServices();
             using (var s = new Session())
